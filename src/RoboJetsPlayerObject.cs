@@ -12,6 +12,7 @@ using CollisionBuddy;
 using Vector2Extensions;
 using MatrixExtensions;
 using BasicPrimitiveBuddy;
+using BulletCircus;
 using StateMachineBuddy;
 
 
@@ -61,6 +62,7 @@ namespace RoboJetsLib
         public RoboJetsPlayerObject(HitPauseClock rClock, int iQueueID, List<IBaseEntity> explosions)
             : base(rClock, iQueueID)
         {
+            States = new RoboJetsStateContainer();
             Explosions = explosions;
             GunMeter = new Meter(_gunFireRate, _gunRechargeRate);
             MissilesMeter = new Meter(_missileFireRate, _missileRechargeRate);

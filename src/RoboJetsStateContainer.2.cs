@@ -33,6 +33,22 @@ namespace RoboJetsLib
         NumStates
     }
     /// <summary>
+    /// Indexes the robot and jet machines in Containers.
+    /// </summary>
+    public enum ERoboJetStateMachines
+    {
+        Robot,
+        Jet
+    }
+    /// <summary>
+    /// Entering BankRight switches to the robot machine, entering BankLeft to the jet machine.
+    /// </summary>
+    public enum ModeState
+    {
+        BankRight = ERoboJetBaseState.SwitchToRobotStateMachine,
+        BankLeft = ERoboJetBaseState.SwitchToJetStateMachine
+    }
+    /// <summary>
     /// Holds the robot and jet state machines plus their thruster, aileron and weapon sub-machines.
     /// The sub-machines' states are derived from the main state, not driven on their own.
     /// </summary>
