@@ -56,7 +56,7 @@ namespace GameDonkey
         {
             if (m_fHitPause > 0f)
             {
-                m_fHitPause -= fTimeDelta;
+                m_fHitPause = Math.Max(0f, m_fHitPause - fTimeDelta);
                 fTimeDelta = 0f;
             }
             base.Update(fTimeDelta);
