@@ -2,6 +2,7 @@
 using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
+using Vector2Extensions;
 
 namespace BasicPrimitiveBuddy
 {
@@ -42,7 +43,7 @@ namespace BasicPrimitiveBuddy
         public void Line(Vector2 start, Vector2 end, Color color)
         {
             Vector2 delta = end - start;
-            m_SpriteBatch.Draw(m_Pixel, start, null, color, (float)Math.Atan2(delta.Y, delta.X), new Vector2(0f, 0.5f),
+            m_SpriteBatch.Draw(m_Pixel, start, null, color, delta.Angle(), new Vector2(0f, 0.5f),
                                new Vector2(delta.Length(), Thickness), SpriteEffects.None, 0f);
         }
     }

@@ -10,6 +10,7 @@ using FlockBuddy;
 using GameTimer;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
+using Vector2Extensions;
 
 namespace BulletCircus
 {
@@ -94,7 +95,7 @@ namespace BulletCircus
         public void Render(SpriteBatch spriteBatch, BulletSprite sprite, Color color)
         {
             Texture2D tex = sprite.Texture;
-            spriteBatch.Draw(tex, Position, null, color, (float)Math.Atan2(Heading.Y, Heading.X),
+            spriteBatch.Draw(tex, Position, null, color, Heading.Angle(),
                              new Vector2(tex.Width, tex.Height) / 2f, 2f * BoundingRadius / tex.Width, SpriteEffects.None, 0f);
         }
 
