@@ -321,8 +321,8 @@ namespace RoboJetsLib
         }
 
         /// <summary>
-        /// childNodes is indexed by ERoboJetStateMachines, so the robot and jet entries must sit at
-        /// those positions.
+        /// childNodes is indexed by ERoboJetStateMachines, then by EContainers, like the character
+        /// file's StateContainers.
         /// </summary>
         public override void ReadSerializedStateContainer(ContentManager rContent, List<StateContainerXML> childNodes, IGameDonkey rEngine, int iMessageOffset, GameDonkey.BaseObject rOwner)
         {
@@ -333,6 +333,13 @@ namespace RoboJetsLib
             newSingleContainer = new GameDonkey.SingleStateAppenderContainer(new RoboJetsStateMachine(true), "JetStates");
             newSingleContainer.ReadSerializedSingleStateContainer(rContent, childNodes[(int)ERoboJetStateMachines.Jet], rEngine, iMessageOffset, rOwner);
             Containers.Add(newSingleContainer);
+
+            ReadXmlRobotThrusterStates(childNodes[(int)EContainers.RobotThrusters], rEngine, iMessageOffset, rOwner);
+            ReadXmlJetThrusterStates(childNodes[(int)EContainers.JetThrusters], rEngine, iMessageOffset, rOwner);
+            ReadXmlJetAileronStates(childNodes[(int)EContainers.JetAilerons], rEngine, iMessageOffset, rOwner);
+            ReadXmlWeaponStates(childNodes[(int)EContainers.Gun], rEngine, iMessageOffset, rOwner, "Gun");
+            ReadXmlWeaponStates(childNodes[(int)EContainers.Missile], rEngine, iMessageOffset, rOwner, "Missiles");
+            ReadXmlWeaponStates(childNodes[(int)EContainers.CounterMeasure], rEngine, iMessageOffset, rOwner, "Countermeasures");
         }
     }
 }

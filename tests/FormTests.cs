@@ -34,8 +34,13 @@ namespace RoboJetsLib.Tests
             Assert.Equal(4, states.Containers.Count);
 
             states = new RoboJetsStateContainer();
-            states.ReadSerializedStateContainer(null, data.StateContainers.Take(2).ToList(), Donkey, 0, P1);
-            Assert.Equal(new[] { 10, 20 }, states.Containers.Select(container => ((SingleStateContainer)container).StateMachine.StateNames.Length));
+            states.ReadSerializedStateContainer(null, new PlayerObjectData(new FilenameBuddy.Filename("Robot\\Robot.xml")).StateContainers, Donkey, 0, P1);
+            Assert.Equal(8, states.Containers.Count);
+            Assert.Equal(new[] { 10, 20 }, states.Containers.Take(2).Select(container => ((SingleStateContainer)container).StateMachine.StateNames.Length));
+            states.Containers[0].ForceStateChange(7);
+            states.StateChange(null, null);
+            states.ExecuteActions(P1.CharacterClock);
+            Assert.Equal(2, states.Containers[2].CurrentState());
         }
 
         [Fact]
