@@ -169,7 +169,7 @@ namespace RoboJetsLib
 		{
 			for (int i = 0; i < BulletManager.Bullets.Count; ++i)
 			{
-				BulletManager.Bullets[i].Render(spriteBatch, Sprite, Color.White);
+				BulletManager.Bullets[i].Render(spriteBatch, Sprite, BulletColor);
 			}
 		}
 		public virtual void DrawDebug(IBasicPrimitive prim)
