@@ -163,7 +163,7 @@ namespace RoboJetsLib
 			BulletManager.InitialVelocity = Owner.Velocity;
 			BulletManager.Shoot(Script);
 			ReloadTimer.Start(ReloadTime + (6 * ReloadTime * (1f - ReloadMeter.Level)));
-			States.SendStateMessage(0);
+			States.SendStateMessage((int)WeaponMessage.Shoot);
 		}
 		public virtual void Draw(SpriteBatch spriteBatch)
 		{

@@ -108,11 +108,11 @@ namespace RoboJetsLib
 
         public override void UpdateRotation()
         {
-            if (0 == States.CurrentState()) return;
+            if ((int)EState.Dead == States.CurrentState()) return;
             
             if (IsJetMode)
             {
-                if (2 == States.CurrentState()) return;
+                if ((int)ERoboJetBaseState.Transforming == States.CurrentState()) return;
                 if (0 != m_ThumbstickDirection.LengthSquared())
                 {
                     Vector2 direction = m_ThumbstickDirection;
@@ -155,7 +155,7 @@ namespace RoboJetsLib
 
         public override void UpdateInput(InputWrapper rController, InputState rInput)
         {
-            if (0 == States.CurrentState()) return;
+            if ((int)EState.Dead == States.CurrentState()) return;
 
             RightThumbstickDirection = rController.Controller.Thumbsticks.RightThumbstick.Direction;
             Matrix mat = CurrentRotation.Orientation();
@@ -227,7 +227,7 @@ namespace RoboJetsLib
 
         private void SendHitStateMessage() 
         {
-            if (0 != States.CurrentState())
+            if ((int)EState.Dead != States.CurrentState())
             {
                 Exploded(this, new RobotEventArgs(this));
             }
@@ -236,7 +236,7 @@ namespace RoboJetsLib
 
         public override void GetPlayerInput(InputWrapper rController, List<PlayerQueue> listBadGuys)
         {
-            if (0 == States.CurrentState()) return;
+            if ((int)EState.Dead == States.CurrentState()) return;
 
             List<IMover> missiles = new List<IMover>();
             List<IMover> countermeasures = new List<IMover>();
@@ -265,7 +265,7 @@ namespace RoboJetsLib
 
         public override void GetPlayerAttackInput(InputWrapper rController, List<PlayerQueue> listBadGuys)
         {
-            if (0 == States.CurrentState()) return;
+            if ((int)EState.Dead == States.CurrentState()) return;
             Guns.UpdateInput(rController.Controller);
             Missiles.UpdateInput(rController.Controller);
             Countermeasures.UpdateInput(rController.Controller);
@@ -273,7 +273,7 @@ namespace RoboJetsLib
 
         private void CheckMovementMessages(InputWrapper rController)
         {
-            if (0 == States.CurrentState()) return;
+            if ((int)EState.Dead == States.CurrentState()) return;
             if (IsJetMode) return;
 
             if (!Flip)
@@ -296,10 +296,10 @@ namespace RoboJetsLib
             switch ((ModeState)States.Containers[States.CurrentStateMachine].CurrentState())
             {
                 case ModeState.BankRight:
-                    (States as RoboJetsStateContainer).StateMachineIndex(0, eventArgs);
+                    (States as RoboJetsStateContainer).StateMachineIndex((int)ERoboJetStateMachines.Robot, eventArgs);
                     break;
                 case ModeState.BankLeft:
-                    (States as RoboJetsStateContainer).StateMachineIndex(1, eventArgs);
+                    (States as RoboJetsStateContainer).StateMachineIndex((int)ERoboJetStateMachines.Jet, eventArgs);
                     break;
                 default:
                     States.Containers[States.CurrentStateMachine].StateChange(sender, eventArgs);
@@ -341,9 +341,9 @@ namespace RoboJetsLib
             
             bool bRet = base.ParseXmlData(childNode, rEngine, iMessageOffset);
             
-            Guns = new Gun(States.Containers[5], this, AnimationContainer.Model, GunMeter, rEngine, Color.White);
-            Missiles = new MissilePod(States.Containers[6], this, AnimationContainer.Model, MissilesMeter, rEngine, PlayerColor);
-            Countermeasures = new CountermeasurePod(States.Containers[7], this, AnimationContainer.Model, MissilesMeter, rEngine, PlayerColor);
+            Guns = new Gun(States.Containers[(int)EContainers.Gun], this, AnimationContainer.Model, GunMeter, rEngine, Color.White);
+            Missiles = new MissilePod(States.Containers[(int)EContainers.Missile], this, AnimationContainer.Model, MissilesMeter, rEngine, PlayerColor);
+            Countermeasures = new CountermeasurePod(States.Containers[(int)EContainers.CounterMeasure], this, AnimationContainer.Model, MissilesMeter, rEngine, PlayerColor);
 
             return bRet;
         }

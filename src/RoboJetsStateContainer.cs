@@ -197,45 +197,44 @@ namespace RoboJetsLib
         /// </summary>
         public override Boolean ReadXmlStateContainer(BaseObjectData xmlData, IGameDonkey rEngine, int iMessageOffset, GameDonkey.BaseObject rOwner)
         {
-            StateContainerXML stateNode = (StateContainerXML)xmlData.StateContainers[0];
+            StateContainerXML stateNode = (StateContainerXML)xmlData.StateContainers[(int)ERoboJetStateMachines.Robot];
             if (ReadXmlRobotStates(stateNode, rEngine, iMessageOffset, rOwner) == false)
             {
                 return false;
             }
             
-            stateNode = (StateContainerXML)xmlData.StateContainers[1];
+            stateNode = (StateContainerXML)xmlData.StateContainers[(int)ERoboJetStateMachines.Jet];
             if (ReadXmlJetStates(stateNode, rEngine, iMessageOffset, rOwner) == false)
             {
                 return false;
             }
 
-            // Indices 2 to 7 line up with the EContainers values.
-            if (ReadXmlRobotThrusterStates((StateContainerXML)xmlData.StateContainers[2], rEngine, iMessageOffset, rOwner) == false)
+            if (ReadXmlRobotThrusterStates((StateContainerXML)xmlData.StateContainers[(int)EContainers.RobotThrusters], rEngine, iMessageOffset, rOwner) == false)
             {
                 return false;
             }
 
-            if (ReadXmlJetThrusterStates((StateContainerXML)xmlData.StateContainers[3], rEngine, iMessageOffset, rOwner) == false)
+            if (ReadXmlJetThrusterStates((StateContainerXML)xmlData.StateContainers[(int)EContainers.JetThrusters], rEngine, iMessageOffset, rOwner) == false)
             {
                 return false;
             }
 
-            if (ReadXmlJetAileronStates((StateContainerXML)xmlData.StateContainers[4], rEngine, iMessageOffset, rOwner) == false)
+            if (ReadXmlJetAileronStates((StateContainerXML)xmlData.StateContainers[(int)EContainers.JetAilerons], rEngine, iMessageOffset, rOwner) == false)
             {
                 return false;
             }
 
-            if (ReadXmlWeaponStates((StateContainerXML)xmlData.StateContainers[5], rEngine, iMessageOffset, rOwner, "Gun") == false)
+            if (ReadXmlWeaponStates((StateContainerXML)xmlData.StateContainers[(int)EContainers.Gun], rEngine, iMessageOffset, rOwner, "Gun") == false)
             {
                 return false;
             }
 
-            if (ReadXmlWeaponStates((StateContainerXML)xmlData.StateContainers[6], rEngine, iMessageOffset, rOwner, "Missiles") == false)
+            if (ReadXmlWeaponStates((StateContainerXML)xmlData.StateContainers[(int)EContainers.Missile], rEngine, iMessageOffset, rOwner, "Missiles") == false)
             {
                 return false;
             }
 
-            if (ReadXmlWeaponStates((StateContainerXML)xmlData.StateContainers[7], rEngine, iMessageOffset, rOwner, "Countermeasures") == false)
+            if (ReadXmlWeaponStates((StateContainerXML)xmlData.StateContainers[(int)EContainers.CounterMeasure], rEngine, iMessageOffset, rOwner, "Countermeasures") == false)
             {
                 return false;
             }
