@@ -296,10 +296,10 @@ namespace RoboJetsLib
             switch ((ModeState)States.Containers[States.CurrentStateMachine].CurrentState())
             {
                 case ModeState.BankRight:
-                    (States as RoboJetsStateContainer).StateMachineIndex((int)ERoboJetStateMachines.Robot, eventArgs);
+                    States.StateMachineIndex((int)ERoboJetStateMachines.Robot, eventArgs);
                     break;
                 case ModeState.BankLeft:
-                    (States as RoboJetsStateContainer).StateMachineIndex((int)ERoboJetStateMachines.Jet, eventArgs);
+                    States.StateMachineIndex((int)ERoboJetStateMachines.Jet, eventArgs);
                     break;
                 default:
                     States.Containers[States.CurrentStateMachine].StateChange(sender, eventArgs);
